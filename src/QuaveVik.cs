@@ -103,7 +103,7 @@ public class QuaveVik : BaseUnityPlugin
     private void RegisterPackValuable()
     {
         string folder = Path.Combine(Paths.PluginPath, "DradaVik-Pack_Of_Cards");
-        var cardPackBundle = AssetBundle.LoadFromFile(folder);
+        var cardPackBundle = AssetBundle.LoadFromFile(Path.Combine(folder, "cardpack"));
         if (cardPackBundle == null)
         {
             Logger.LogError("Cannot register valuable — PackOfCards bundle not loaded.");
