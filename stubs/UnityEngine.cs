@@ -27,9 +27,9 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
             var copy = new GameObject(original.name + "(Clone)");
+            copy.transform.position = position;
             foreach (var c in original.components.Where(c => !(c is Transform)))
                 copy.Attach(c.Clone());
-            copy.transform.position = position;
             return copy;
         }
 
