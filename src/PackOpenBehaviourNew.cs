@@ -108,7 +108,7 @@ public class PackOpenBehaviourNew : MonoBehaviour
                 var prefab = QuaveVik.Instance.cardPrefabs[card];
                 // Jitter within a 0.3 radius keeps several cards from spawning at the same point.
                 Vector3 spawnPos = transform.position + Vector3.up * 0.5f + UnityEngine.Random.insideUnitSphere * 0.3f;
-                var go = Instantiate(prefab, spawnPos, Quaternion.identity);
+                Instantiate(prefab, spawnPos, Quaternion.identity);
                 QuaveVik.Instance?.Log($"Spawned card {card} at {spawnPos}.");
             }
             else

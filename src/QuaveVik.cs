@@ -36,7 +36,7 @@ public class QuaveVik : BaseUnityPlugin
     private void Awake()
     {
         Instance = this;
-        Logger.LogInfo($"PackOfCardsMod loaded.");
+        Logger.LogInfo("PackOfCardsMod loaded.");
 
         // Runs before registration so cardPrefabs is filled by the time a pack can be opened.
         LoadCardBundles();
@@ -170,7 +170,7 @@ public class QuaveVik : BaseUnityPlugin
 
         // Create prefab ref to add to valuables pool
         var prefabRef = new PrefabRef();
-        ((PrefabRef<GameObject>)prefabRef).SetPrefab(cardPackBundle, prefabPath);
+        prefabRef.SetPrefab(cardPackBundle, prefabPath);
 
         // Add to every LevelValuables
         var levelValuables = Resources.FindObjectsOfTypeAll<LevelValuables>();
