@@ -1,4 +1,3 @@
-using BepInEx;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
