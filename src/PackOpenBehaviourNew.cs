@@ -106,7 +106,7 @@ public class PackOpenBehaviourNew : MonoBehaviour
             {
                 var prefab = QuaveVik.Instance.cardPrefabs[card];
                 // Jitter within a 0.3 radius keeps several cards from spawning at the same point.
-                Vector3 spawnPos = transform.position + Vector3.up * 0.5f + UnityEngine.Random.insideUnitSphere * 0.3f;
+                Vector3 spawnPos = transform.position + Vector3.up * 0.5f + Random.insideUnitSphere * 0.3f;
                 Instantiate(prefab, spawnPos, Quaternion.identity);
                 QuaveVik.Instance?.Log($"Spawned card {card} at {spawnPos}.");
             }
@@ -139,7 +139,7 @@ public class PackOpenBehaviourNew : MonoBehaviour
 
         // Candidates come from every loaded object, inactive ones included, matched by lowercase
         // name substring. One is picked uniformly.
-        var prefab = candidates[UnityEngine.Random.Range(0, candidates.Length)];
+        var prefab = candidates[Random.Range(0, candidates.Length)];
         Vector3 spawnPos = transform.position + Vector3.up * 0.5f;
         Instantiate(prefab, spawnPos, Quaternion.identity);
         return true;
