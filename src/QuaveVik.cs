@@ -163,9 +163,9 @@ public class QuaveVik : BaseUnityPlugin
 
         if (!prefab.GetComponent<PackOpenBehaviourNew>())
         {
-            var picker = prefab.AddComponent<PackOpenBehaviourNew>();
+            var opener = prefab.AddComponent<PackOpenBehaviourNew>();
             // Only applied when the component is newly added. An existing one keeps its own range.
-            picker.interactRange = 2.5f;
+            opener.interactRange = 2.5f;
         }
 
         // Create prefab ref to add to valuables pool
