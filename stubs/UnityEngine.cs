@@ -245,7 +245,7 @@ namespace UnityEngine
             time += seconds;
             foreach (var b in Object.FindObjectsOfType<MonoBehaviour>())
             {
-                if (b.destroyed || !b.enabled) continue;
+                if (!b.enabled) continue;
                 if (!b.started) { b.started = true; b.Call("Start"); }
                 b.Call("Update");
             }
